@@ -155,7 +155,6 @@ namespace ConnectorConfiguration
             this.cmbGroupName.Size = new System.Drawing.Size(283, 21);
             this.cmbGroupName.Sorted = true;
             this.cmbGroupName.TabIndex = 1;
-            this.cmbGroupName.SelectionChangeCommitted += new System.EventHandler(this.cmbPropertyName_SelectionChangeCommitted);
             // 
             // chkEnableGroupFilterting
             // 

@@ -231,6 +231,7 @@ namespace ConnectorConfiguration
                 modifiedPropertiesListView2.SpecifyMonitoringObjectGroups(m_idToGroupMap);
                 modifiedPropertiesListView.SpecifyMonitoringObjectGroups(m_idToGroupMap);
                 PopulateTree(TypesTreeFormat.GroupByManagementPack);
+                groupTargetsByManagementPackToolStripMenuItem.Checked = true;
                 this.Cursor = Cursors.Default;
                 loadConfigurationToolStripMenuItem.Enabled = true;
                 this.Text = string.Format("{0} - {1}", "Connector Configuration", m_managementGroup.Name);
@@ -356,10 +357,11 @@ namespace ConnectorConfiguration
                     }
                     if (dialog.Properties.Count != 0)
                     {
-                        AlertSource source = new AlertSource(dialog.Properties, workflow);
+                        AlertSource source = new AlertSource(new List<PropertyToModify>(dialog.Properties), workflow);
                         m_configStorage.AddAlertSource(source);
                     }
                 }
+                workflowListView_SelectedIndexChanged(this, null);
             }
         }
 

@@ -1,0 +1,11 @@
+/*
+ * The kind of workflow that raises the alerts of an alert source.
+ */
+namespace Common
+{
+    internal enum AlertSourceType
+    {
+        Rule,
+        Monitor
+    }
+}
