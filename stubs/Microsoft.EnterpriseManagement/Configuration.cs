@@ -21,14 +21,11 @@ namespace Microsoft.EnterpriseManagement.Configuration
 
     public class ManagementPack
     {
-        internal ManagementPack(Guid id, string name, string displayName)
+        internal ManagementPack(string name, string displayName)
         {
-            Id = id;
             Name = name;
             DisplayName = displayName;
         }
-
-        public Guid Id { get; private set; }
 
         public string Name { get; private set; }
 

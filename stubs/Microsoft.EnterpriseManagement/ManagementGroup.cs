@@ -192,7 +192,7 @@ namespace Microsoft.EnterpriseManagement
             Guid packId = (Guid)packElement.Attribute("Id");
             if (!m_managementPacks.ContainsKey(packId))
             {
-                m_managementPacks.Add(packId, new ManagementPack(packId, (string)packElement.Attribute("Name"), (string)packElement.Attribute("DisplayName")));
+                m_managementPacks.Add(packId, new ManagementPack((string)packElement.Attribute("Name"), (string)packElement.Attribute("DisplayName")));
             }
             T item = new T();
             item.ReadFrom(element, m_managementPacks[packId]);
