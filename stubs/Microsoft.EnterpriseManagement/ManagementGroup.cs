@@ -151,11 +151,16 @@ namespace Microsoft.EnterpriseManagement
             Write(root);
         }
 
+        private string FilePath
+        {
+            get { return Path.Combine(Environment.CurrentDirectory, ConnectionSettings.ServerName + ".xml"); }
+        }
+
         internal XElement Read()
         {
             try
             {
-                return XDocument.Load(Path.Combine(Environment.CurrentDirectory, ConnectionSettings.ServerName + ".xml")).Root;
+                return XDocument.Load(FilePath).Root;
             }
             catch (IOException e)
             {
@@ -165,7 +170,7 @@ namespace Microsoft.EnterpriseManagement
 
         internal void Write(XElement root)
         {
-            root.Document.Save(Path.Combine(Environment.CurrentDirectory, ConnectionSettings.ServerName + ".xml"));
+            root.Document.Save(FilePath);
         }
 
         /// <summary>
