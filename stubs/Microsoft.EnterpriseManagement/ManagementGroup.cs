@@ -168,9 +168,15 @@ namespace Microsoft.EnterpriseManagement
             }
         }
 
+        /// <summary>
+        /// Saves to a file beside the management group's and moves it into place, so that a reader
+        /// sees the old file or the new one, whole.
+        /// </summary>
         internal void Write(XElement root)
         {
-            root.Document.Save(FilePath);
+            string temporaryPath = FilePath + "." + Guid.NewGuid().ToString("N") + ".tmp";
+            root.Document.Save(temporaryPath);
+            File.Replace(temporaryPath, FilePath, null);
         }
 
         /// <summary>
