@@ -22,9 +22,9 @@ namespace ConnectorConfiguration
       /// </summary>
       private Dictionary<Guid, AlertSource> m_alertSourcesMap;
       /// <summary>
-      /// Set only by LoadFromFile, so it stays 0 after the parameterless constructor.
+      /// Set only by LoadFromFile, so it stays 251 after the parameterless constructor.
       /// </summary>
-      private byte                          m_globalResolutionState;
+      private byte                          m_globalResolutionState = 251;
       
       internal ConnectorConfigurationStorage(string filePath)
       {
@@ -44,7 +44,7 @@ namespace ConnectorConfiguration
 
          document.AppendChild(connectorConfigurationTag);
 
-         connectorConfigurationTag.SetAttribute("GlobalResolutionState", "251");
+         connectorConfigurationTag.SetAttribute("GlobalResolutionState", m_globalResolutionState.ToString());
          connectorConfigurationTag.AppendChild(alertSourcesElement);
 
          foreach (AlertSource alertSource in m_alertSourcesMap.Values)

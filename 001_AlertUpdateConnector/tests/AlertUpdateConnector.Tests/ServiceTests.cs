@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using Common;
+using ConnectorConfiguration;
 using Xunit;
 
 namespace AlertUpdateConnector.Tests
@@ -82,6 +83,9 @@ namespace AlertUpdateConnector.Tests
             Fixture.WaitFor(() => Fixture.Processed(First));
 
             ConfigureCustomField1("new");
+            // The resolution state read from the file is the one saved again.
+            File.WriteAllText("ConnectorConfig.xml", File.ReadAllText("ConnectorConfig.xml").Replace("\"251\"", "\"9\""));
+            new ConnectorConfigurationStorage("ConnectorConfig.xml").SaveToFile("ConnectorConfig.xml");
             File.SetLastWriteTime("ConnectorConfig.xml", DateTime.Now.AddMinutes(1));
             Forward(Second);
             Fixture.WaitFor(() => Fixture.Processed(Second));
@@ -89,6 +93,7 @@ namespace AlertUpdateConnector.Tests
 
             Assert.Equal("old", (string)Fixture.StoredAlert(First).Attribute("CustomField1"));
             Assert.Equal("new", (string)Fixture.StoredAlert(Second).Attribute("CustomField1"));
+            Assert.Equal(9, (int)Fixture.StoredAlert(Second).Attribute("ResolutionState"));
             Assert.Contains(10, Fixture.Events());
         }
 

@@ -295,7 +295,7 @@ namespace ConnectorConfiguration
             // Any property other than the two numeric ones accepts every key.
             if (cmbPropertyName.Text == "TicketId" || cmbPropertyName.Text == "ResolutionState")
             {
-                if (((int)e.KeyCode >= 48 && (int)e.KeyCode <= 57) || // Check 0-9 on numeric keyboard
+                if (((int)e.KeyCode >= 48 && (int)e.KeyCode <= 57 && !e.Shift) || // Check 0-9 on numeric keyboard
                     ((int)e.KeyCode >= 96 && (int)e.KeyCode <= 105) || // Check 0-9 on number pad
                     e.KeyCode == Keys.Back)
                 {
@@ -319,7 +319,8 @@ namespace ConnectorConfiguration
 
         private void cmbPropertyName_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            if (cmbPropertyName.Text == "TicketId" || cmbPropertyName.Text == "ResolutionState")
+            // Text may still hold the previous item while this event runs; SelectedItem is the new one.
+            if ((string)cmbPropertyName.SelectedItem == "TicketId" || (string)cmbPropertyName.SelectedItem == "ResolutionState")
             {
                 // Clears text typed for another property, such as "abc" entered for Owner, so a
                 // numeric property never starts with non-digits.

@@ -122,7 +122,10 @@ namespace ConnectorConfiguration
             }
 
             workflowListView.Select();
-            workflowListView.EnsureVisible(itemToSelect.Index);
+            if (itemToSelect != null)
+            {
+                workflowListView.EnsureVisible(itemToSelect.Index);
+            }
         }
 
         private void SelectTreeNodeForMonitoringClass(MonitoringClass monitoringClass)
@@ -504,6 +507,11 @@ namespace ConnectorConfiguration
                 currentTimeString = currentTimeString.Replace(":", "-");
                 newFileName = Path.GetFileNameWithoutExtension(filePath);
                 newFileName = Path.Combine(Path.GetDirectoryName(filePath), string.Format(@"{0} ({1}).xml", newFileName, currentTimeString));
+                // A second save within the same minute gets the same name, so number it.
+                for (int i = 2; File.Exists(newFileName); i++)
+                {
+                    newFileName = Path.Combine(Path.GetDirectoryName(filePath), string.Format(@"{0} ({1}) ({2}).xml", Path.GetFileNameWithoutExtension(filePath), currentTimeString, i));
+                }
                 File.Move(filePath, newFileName);
             }
         }
@@ -534,6 +542,11 @@ namespace ConnectorConfiguration
 
         private void groupTargetsByManagementPackToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            // No targets are loaded until a connection is made.
+            if (m_idToClassMap == null)
+            {
+                return;
+            }
             if (groupTargetsByManagementPackToolStripMenuItem.Checked)
             {
                 PopulateTree(TypesTreeFormat.Flat);

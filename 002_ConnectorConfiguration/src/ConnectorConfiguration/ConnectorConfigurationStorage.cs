@@ -16,7 +16,7 @@ namespace ConnectorConfiguration
     internal class ConnectorConfigurationStorage
     {
         private Dictionary<Guid, AlertSource> m_alertSourcesMap;
-        private byte m_globalResolutionState;
+        private byte m_globalResolutionState = 251;
 
         /// <summary>
         /// Reads the file at once, so a missing or malformed file, or a bad attribute, throws from
@@ -28,7 +28,7 @@ namespace ConnectorConfiguration
         }
 
         /// <summary>
-        /// Starts with an empty map for a new configuration, and m_globalResolutionState stays 0
+        /// Starts with an empty map for a new configuration, and m_globalResolutionState stays 251
         /// here.
         /// </summary>
         internal ConnectorConfigurationStorage()
@@ -44,7 +44,7 @@ namespace ConnectorConfiguration
             XmlElement alertSourcesRootElement = xmlDocument.CreateElement("AlertSources");
 
             xmlDocument.AppendChild(rootElement);
-            rootElement.SetAttribute("GlobalResolutionState", "251");
+            rootElement.SetAttribute("GlobalResolutionState", m_globalResolutionState.ToString());
             rootElement.AppendChild(alertSourcesRootElement);
 
             foreach (AlertSource alertSource in m_alertSourcesMap.Values)

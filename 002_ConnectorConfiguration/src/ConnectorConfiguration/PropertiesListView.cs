@@ -119,6 +119,7 @@ namespace ConnectorConfiguration
                 LoadProperties();
                 AdjustColumnSizes();
             }
+            addPropertiesDialog.Dispose();
         }
 
         private void UpsertNewProperty(PropertyToModify propertyToModify)

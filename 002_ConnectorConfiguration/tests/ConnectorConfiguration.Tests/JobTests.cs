@@ -25,6 +25,7 @@ namespace ConnectorConfiguration.Tests
             Application.UserAppDataRegistry.SetValue("PreferedRMSName", "wrong");
             Form = new ConnectorConfiguration(new string[0]);
             Modal(Form.Show, f => { Assert.Equal("wrong", Get<TextBox>(f, "txtServerName").Text); Press("Cancel")(f); });
+            Call(Form, "groupTargetsByManagementPackToolStripMenuItem_Click");
             Assert.Empty(Tree.Nodes);
             Assert.Equal("Connector Configuration", Form.Text);
 
@@ -128,10 +129,15 @@ namespace ConnectorConfiguration.Tests
             Assert.Equal("old", File.ReadAllText(backup));
             Assert.Contains(DateTime.Now.ToString("yyyy"), backup);
 
+            File.WriteAllText(path, File.ReadAllText(path).Replace("\"251\"", "\"9\""));
             Modal(() => Call(Form, "loadConfigurationToolStripMenuItem_Click"), Pick(path, "Open"));
             ConnectorConfigurationStorage loaded = Storage;
             Assert.Equal(new[] { Id('4'), Id('5') }, loaded.AlertSources.Keys);
             Assert.Equal(2, Get<SortableListView>(Form, "alertSourceListView").Items.Count);
+            // Saved again within the same minute: a second backup, and the loaded resolution state kept.
+            Modal(() => Call(Form, "saveConfigurationToolStripMenuItem_Click"), Pick(path, "Save"), Press("OK"));
+            Assert.Equal(2, Directory.GetFiles(Dir, "saved (*).xml").Length);
+            Assert.Contains("GlobalResolutionState=\"9\"", File.ReadAllText(path));
             Modal(() => Call(Form, "loadConfigurationToolStripMenuItem_Click"), Pick(broken, "Open"), Says("Unexpected end of file"));
             Assert.Same(loaded, Storage);
         }
