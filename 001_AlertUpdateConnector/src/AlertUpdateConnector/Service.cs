@@ -350,7 +350,6 @@ namespace AlertUpdateConnector
 
       private void ProcessAlert(ConnectorMonitoringAlert alert)
       {
-         Guid id = new Guid(alert.MonitoringRuleId.ToString("D"));
          // Captured before processing so the check below can tell whether the action already
          // changed the resolution state.
          byte currentResolutionState = alert.ResolutionState;

@@ -38,7 +38,7 @@ namespace Common
          }
 
          // Records the Windows account that is running the code creating this entry.
-         m_userName = WindowsIdentity.GetCurrent().Name.ToString();
+         m_userName = WindowsIdentity.GetCurrent().Name;
       }
 
       internal AlertSource(XmlElement alertSourceElement)
