@@ -25,7 +25,7 @@ namespace Common
         internal AlertSource(List<PropertyToModify> propertiesToModify, ManagementPackElement workflow)
         {
             // Any workflow that is not a ManagementPackRule is recorded as a Monitor.
-            m_alertSourceId = ((ManagementPackItem)workflow).Id;
+            m_alertSourceId = workflow.Id;
             m_propertiesToModify = propertiesToModify;
             if (workflow is ManagementPackRule)
             {
@@ -36,7 +36,7 @@ namespace Common
                 m_workflowType = "Monitor";
             }
             // Records the account running this tool at the moment the entry is created.
-            m_userName = WindowsIdentity.GetCurrent().Name.ToString();
+            m_userName = WindowsIdentity.GetCurrent().Name;
         }
 
         internal AlertSource(XmlElement alertSourceElement)

@@ -295,8 +295,8 @@ namespace ConnectorConfiguration
             // Any property other than the two numeric ones accepts every key.
             if (cmbPropertyName.Text == "TicketId" || cmbPropertyName.Text == "ResolutionState")
             {
-                if (((int)e.KeyCode >= 48 && (int)e.KeyCode <= 57 && !e.Shift) || // Check 0-9 on numeric keyboard
-                    ((int)e.KeyCode >= 96 && (int)e.KeyCode <= 105) || // Check 0-9 on number pad
+                if ((e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9 && !e.Shift) || // Check 0-9 on numeric keyboard
+                    (e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.NumPad9) || // Check 0-9 on number pad
                     e.KeyCode == Keys.Back)
                 {
                     validCharacterEntered = true;

@@ -589,13 +589,13 @@ namespace ConnectorConfiguration
             alertSourceListView.AdjustColumnSizes();
         }
 
-        private void PopulateListViewItem<MPElementType>(string workflowType, Dictionary<Guid, MPElementType> m_idToMPElementMap, AlertSource alertSource, ListViewItem item) where MPElementType : ManagementPackElement
+        private void PopulateListViewItem<MPElementType>(string workflowType, Dictionary<Guid, MPElementType> idToMPElementMap, AlertSource alertSource, ListViewItem item) where MPElementType : ManagementPackElement
         {
             string mgmtPackName = string.Empty;
             string targetName = string.Empty;
-            if (m_idToMPElementMap.ContainsKey(alertSource.Id))
+            if (idToMPElementMap.ContainsKey(alertSource.Id))
             {
-                ManagementPackElement alertsourceElement = m_idToMPElementMap[alertSource.Id];
+                ManagementPackElement alertsourceElement = idToMPElementMap[alertSource.Id];
                 item.Text = Utilities.GetBestMPElementName(alertsourceElement);
                 mgmtPackName = Utilities.GetBestManagementPackName(alertsourceElement.GetManagementPack());
                 if (alertsourceElement is ManagementPackMonitor)

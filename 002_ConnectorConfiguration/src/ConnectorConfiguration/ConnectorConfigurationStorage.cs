@@ -75,8 +75,7 @@ namespace ConnectorConfiguration
         /// </summary>
         internal AlertSource GetAlertSource(Guid alertSourceId)
         {
-            AlertSource alertSource = m_alertSourcesMap[alertSourceId];
-            return alertSource;
+            return m_alertSourcesMap[alertSourceId];
         }
 
         internal void RemoveAlertSource(Guid alertSourceId)

@@ -79,7 +79,7 @@ namespace ConnectorConfiguration
                 // list entry.
                 item.Tag = prop;
 
-                Items.Add(item); ;
+                Items.Add(item);
             }
             AdjustColumnSizes();
         }
